@@ -765,11 +765,16 @@ namespace App.Client.Calnotix
 
         /// <summary>
         /// _mainSplittedControl also holds _helpControl, so help can become visible without the
-        /// Help button being clicked. Whenever help is shown or hidden, this handler hides the
-        /// other three panels and marks Help as the active button.
+        /// Help button being clicked. Whenever help becomes visible, this handler hides the
+        /// other three panels and marks Help as the active button; hiding help does nothing here.
         /// </summary>
         void _helpControl_VisibleChanged(object sender, EventArgs e)
         {
+            if (!_helpControl.Visible)
+            {
+                return;
+            }
+
             _webBrowserControl.Hide();
             _mainSplittedControl.Hide();
             _analyzeScriptMainControl.Hide();
@@ -868,8 +873,8 @@ namespace App.Client.Calnotix
 
         private void ShowMarkets()
         {
-            // If help is visible, hiding it raises VisibleChanged, and the handler hides every
-            // other panel. The panel to display is therefore shown only after help is hidden.
+            // Hiding help raises VisibleChanged, whose handler acts only when help becomes
+            // visible, so the order of these calls does not matter.
             _webBrowserControl.Hide();
             _helpControl.Hide();
             _mainSplittedControl.Show();
@@ -1010,11 +1015,15 @@ namespace App.Client.Calnotix
         }
 
         /// <summary>
-        /// Registration is displayed inside _mainSplittedControl. No panel is shown or hidden here,
-        /// and the button styles are not changed.
+        /// Registration is displayed inside _mainSplittedControl, which is shown while the other
+        /// panels are hidden. The button styles are not changed.
         /// </summary>
         private void ShowRegistration()
         {
+            _webBrowserControl.Hide();
+            _helpControl.Hide();
+            _mainSplittedControl.Show();
+            _analyzeScriptMainControl.Hide();
             _mainSplittedControl.ShowRegistration();
         }
 

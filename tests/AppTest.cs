@@ -71,6 +71,15 @@ namespace Tests
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Clicks the button of a dialog's bottom row, or of a bar, that has this text.
+        /// </summary>
+        protected static void Press(Control parent, string text)
+        {
+            parent.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<Button>()).Single(b => b.Text == text).PerformClick();
+            Application.DoEvents();
+        }
+
         protected ExchangePlace ImportSiteFile(string providerGUID, string internalCode)
         {
             ExchangePlace place = DataManager.AddExchangePlace(internalCode, providerGUID, internalCode);

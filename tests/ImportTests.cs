@@ -58,7 +58,7 @@ namespace Tests
             StartForm();
             CSVImportForm f = OpenImport(WriteFile("not a quote"));
             Assert.False(Field<Button>(f, "_btnImport").Enabled);
-            f.Controls.OfType<FlowLayoutPanel>().Last().Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+            Press(f, "Cancel");
             Assert.Equal(AppManager.UserAction.Cancel, f.m_UserAction);
             Assert.Empty(DataManager.Data.ExchangePlaces);
         }

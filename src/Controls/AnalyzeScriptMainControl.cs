@@ -65,19 +65,17 @@ namespace App.Client.Controls
         /// </summary>
         public override void RefreshAll()
         {
-            Reload(SelectedAnalyze?.AnalyzeId ?? 0);
+            ShowAnalyze(SelectedAnalyze?.AnalyzeId ?? 0);
         }
 
-        void Reload(long selectedId)
+        /// <summary>
+        /// Reloads the list and selects the analyze; with no such analyze, the fields are cleared.
+        /// </summary>
+        public void ShowAnalyze(long analyzeId)
         {
             _list.Items.Clear();
             _list.Items.AddRange(_appManager.DataManager.Data.Analyzes.ToArray());
-            ShowAnalyze(selectedId);
-        }
-
-        public void ShowAnalyze(long analyzeId)
-        {
-            _list.SelectedItem = _appManager.DataManager.Data.Analyzes.FirstOrDefault(a => a.AnalyzeId == analyzeId);
+            _list.SelectedItem = _appManager.DataManager.GetAnalyze(analyzeId);
             _labelStatus.Text = "";
             if (SelectedAnalyze == null)
             {
@@ -119,7 +117,7 @@ namespace App.Client.Controls
             analyze.Parameters = _textParameters.Text;
             analyze.Script = _textScript.Text;
             _appManager.DataManager.SaveAnalyze(analyze);
-            Reload(analyze.AnalyzeId);
+            ShowAnalyze(analyze.AnalyzeId);
             _labelStatus.Text = _appManager.GetText(Localization.Misc.Saved);
         }
 
@@ -128,7 +126,7 @@ namespace App.Client.Controls
             if (SelectedAnalyze != null)
             {
                 _appManager.DataManager.DeleteAnalyze(SelectedAnalyze.AnalyzeId);
-                Reload(0);
+                ShowAnalyze(0);
             }
         }
     }

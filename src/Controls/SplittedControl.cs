@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Adx.Base;
@@ -40,7 +41,7 @@ namespace App.Client.Controls
 
         void InitializeComponent()
         {
-            _split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 450 };
+            _split = new SplitContainer { Size = new Size(1200, 600), SplitterDistance = 450, FixedPanel = FixedPanel.Panel1, Dock = DockStyle.Fill };
             Controls.Add(_split);
             _bar = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             Controls.Add(_bar);

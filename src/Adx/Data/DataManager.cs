@@ -37,11 +37,6 @@ namespace Adx.Data
 
         public DataManager()
         {
-            Reload();
-        }
-
-        public void Reload()
-        {
             Data = File.Exists(_filePath) ? JsonConvert.DeserializeObject<DataFile>(File.ReadAllText(_filePath)) : new DataFile();
         }
 

@@ -14,7 +14,7 @@ namespace Adx.Language
         {
             MsgErrorProposeSync, WarningNoSynchronizedExchangePlacesFound, ExchangePlace, Analyze, Expression, Email, SerialKey, Search, Edit, Save, New,
             Delete, Name, Parameters, Script, Import, Cancel, OK, Close, Calibrate, Parameter, From, To, Step, Code, Date, Open, High, Low, Volume, Gain,
-            Value, Table, Products, DailyQuotes, Analyzes, ExchangePlaces, Synchronization, FieldsRequired, Saved, LinesRead, CalibrationRangeInvalid, Failed, Done
+            Value, Table, Products, DailyQuotes, Analyzes, ExchangePlaces, Synchronization, FieldsRequired, Saved, LinesRead, CalibrationRangeInvalid
         }
 
         public enum Form { FormSynchro, FormLicense, FormSettings, FormCSVImport, FormDataBrowser, FormCalibration }
@@ -82,8 +82,6 @@ namespace Adx.Language
             [Misc.Saved] = new[] { "Saved.", "Enregistré." },
             [Misc.LinesRead] = new[] { "{0} lines read, {1} skipped", "{0} lignes lues, {1} ignorées" },
             [Misc.CalibrationRangeInvalid] = new[] { "From must not be greater than To, and Step must be positive.", "De ne doit pas dépasser À, et le pas doit être positif." },
-            [Misc.Failed] = new[] { "Failed", "Échec" },
-            [Misc.Done] = new[] { "Done", "Terminé" },
             [Form.FormSynchro] = new[] { "Data synchronization", "Synchronisation des données" },
             [Form.FormLicense] = new[] { "Licence", "Licence" },
             [Form.FormSettings] = new[] { "Settings", "Paramètres" },

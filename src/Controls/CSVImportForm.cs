@@ -35,7 +35,8 @@ namespace App.Client.Controls
         {
             Text = _appManager.GetText(Localization.Form.FormCSVImport);
             Size = new Size(800, 500);
-            FormLayout.Add(this, new DataGridView { Dock = DockStyle.Fill, DataSource = _records, ReadOnly = true, AllowUserToAddRows = false });
+            DataGridView grid = FormLayout.Add(this, new DataGridView { Dock = DockStyle.Fill, DataSource = _records, ReadOnly = true, AllowUserToAddRows = false });
+            grid.DataBindingComplete += (s, e) => grid.Columns[nameof(QuoteRecord.ProductId)].Visible = false;
             FlowLayoutPanel bar = FormLayout.Add(this, new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true });
             FormLayout.Add(bar, new Label(), string.Format(_appManager.GetText(Localization.Misc.LinesRead), _records.Count, _skipped));
             FormLayout.Add(bar, new Label(), _appManager.GetText(Localization.Misc.ExchangePlace));

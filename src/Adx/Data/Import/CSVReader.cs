@@ -9,16 +9,10 @@ namespace Adx.Data.Import
     /// <summary>
     /// A line of a quotes file: Code;Name;Date;Open;High;Low;Close;Volume.
     /// </summary>
-    public class QuoteRecord
+    public class QuoteRecord : DailyQuote
     {
         public string Code { get; set; }
         public string Name { get; set; }
-        public DateTime Date { get; set; }
-        public double Open { get; set; }
-        public double High { get; set; }
-        public double Low { get; set; }
-        public double Close { get; set; }
-        public long Volume { get; set; }
     }
 
     /// <summary>

@@ -45,14 +45,10 @@ namespace App.Client.Controls
     public class KernelControl : UserControl
     {
         protected AppManager _appManager;
-        protected SplittedControl _splittedControl;
-        protected IMainForm _mainForm;
 
         public void SetKernel(AppManager appManager, SplittedControl splittedControl, IMainForm mainForm)
         {
             _appManager = appManager;
-            _splittedControl = splittedControl;
-            _mainForm = mainForm;
         }
 
         public virtual void Translate() { }

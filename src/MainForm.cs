@@ -310,6 +310,7 @@ namespace App.Client.Calnotix
                 {
                     RefreshAll();
                 }
+                f.Dispose();
             }
         }
        #endregion
@@ -981,6 +982,7 @@ namespace App.Client.Calnotix
             {
                 RefreshAll();
             }
+            f.Dispose();
 
             //Propose data synchronization
             bool hasSynchronizedData = false;
@@ -1055,6 +1057,7 @@ namespace App.Client.Calnotix
                 System.IO.Directory.CreateDirectory(tempFolderPath);
 
                 List<ExchangePlacePublication> _indexEntries = Adx.Data.Import.HTTPExchangePlaceImportTask.GetIndexRecords(Adx.Base.Tool.GetCSVIndexFileURL(), tempFolderPath);//Get CSV Index
+                System.IO.Directory.Delete(tempFolderPath, true);
 
                 Dictionary<string, ExchangePlacePublication> _exchPlaceToImport = new Dictionary<string, ExchangePlacePublication>();
                 foreach (ExchangePlacePublication ep in _indexEntries)

@@ -261,7 +261,7 @@ namespace App.Client.Calnotix
             OpenWeb();
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void _toolStripBtnRegistration_Click(object sender, EventArgs e)
         {
             ShowRegistration();
         }
@@ -546,7 +546,7 @@ namespace App.Client.Calnotix
             this._toolStripBtnRegistration.Size = new System.Drawing.Size(34, 39);
             this._toolStripBtnRegistration.Text = "Key";
             this._toolStripBtnRegistration.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
-            this._toolStripBtnRegistration.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this._toolStripBtnRegistration.Click += new System.EventHandler(this._toolStripBtnRegistration_Click);
             // 
             // toolStripSeparator4
             // 

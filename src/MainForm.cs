@@ -986,8 +986,8 @@ namespace App.Client.Calnotix
 
             //Propose data synchronization
             bool hasSynchronizedData = false;
-            List<ExchangePlaceBase> _synchronizedExchangePlaces = _appManager.DataManager.GetAllSynchronizedExchangePlaces();
-            foreach (ExchangePlaceBase epb in _synchronizedExchangePlaces)
+            List<ExchangePlaceBase> synchronizedExchangePlaces = _appManager.DataManager.GetAllSynchronizedExchangePlaces();
+            foreach (ExchangePlaceBase epb in synchronizedExchangePlaces)
             {
                 ExchangePlace ep = _appManager.DataManager.GetExchangePlace(epb.ProviderGUID, epb.InternalCode);
                 if (ep != null)
@@ -1046,7 +1046,7 @@ namespace App.Client.Calnotix
         {
             try
             {
-                List<ExchangePlaceBase> _synchronizedExchangePlaces = _appManager.DataManager.GetAllSynchronizedExchangePlaces();
+                List<ExchangePlaceBase> synchronizedExchangePlaces = _appManager.DataManager.GetAllSynchronizedExchangePlaces();
 
                 //Test all exchangePlace to update from CSV Index File
                 string tempFolderPath = System.IO.Path.Combine(Adx.Base.Tool.GetTempFolder(), "ImportTmp-" + DateTime.Now.Ticks);
@@ -1056,11 +1056,11 @@ namespace App.Client.Calnotix
                 }
                 System.IO.Directory.CreateDirectory(tempFolderPath);
 
-                List<ExchangePlacePublication> _indexEntries = Adx.Data.Import.HTTPExchangePlaceImportTask.GetIndexRecords(Adx.Base.Tool.GetCSVIndexFileURL(), tempFolderPath);//Get CSV Index
+                List<ExchangePlacePublication> indexEntries = Adx.Data.Import.HTTPExchangePlaceImportTask.GetIndexRecords(Adx.Base.Tool.GetCSVIndexFileURL(), tempFolderPath);//Get CSV Index
                 System.IO.Directory.Delete(tempFolderPath, true);
 
-                Dictionary<string, ExchangePlacePublication> _exchPlaceToImport = new Dictionary<string, ExchangePlacePublication>();
-                foreach (ExchangePlacePublication ep in _indexEntries)
+                Dictionary<string, ExchangePlacePublication> exchPlaceToImport = new Dictionary<string, ExchangePlacePublication>();
+                foreach (ExchangePlacePublication ep in indexEntries)
                 {
                     // An index entry is kept only when it is public for this installation and also
                     // appears in the locally synchronized list.
@@ -1070,44 +1070,44 @@ namespace App.Client.Calnotix
                         // with InternalCode "X" gives "P1-X". A repeated entry in the index is
                         // skipped by the ContainsKey check.
                         string key = ep.ProviderGUID + "-" + ep.InternalCode;
-                        if (!_exchPlaceToImport.ContainsKey(key))
+                        if (!exchPlaceToImport.ContainsKey(key))
                         {
-                            foreach (ExchangePlaceBase epb in _synchronizedExchangePlaces)
+                            foreach (ExchangePlaceBase epb in synchronizedExchangePlaces)
                             {
                                 if (epb.ProviderGUID == ep.ProviderGUID && epb.InternalCode == ep.InternalCode)
                                 {
-                                    _exchPlaceToImport.Add(key, ep);
+                                    exchPlaceToImport.Add(key, ep);
                                 }
                             }
                         }
                     }
                 }
 
-                if (_exchPlaceToImport != null
-                        && _exchPlaceToImport.Count > 0)
+                if (exchPlaceToImport != null
+                        && exchPlaceToImport.Count > 0)
                 {
                     TaskProgressForm f = new TaskProgressForm(_appManager.GetText(Localization.Form.FormSynchro), _appManager.GetText(Localization.Message.DownloadProgress), "", _appManager.DataManager, false);
 
                     // Each exchange place adds two tasks in this order, the quote import and then
                     // the analyze import. Both run in the one modal progress form.
-                    foreach (ExchangePlacePublication ep in _exchPlaceToImport.Values)
+                    foreach (ExchangePlacePublication ep in exchPlaceToImport.Values)
                     {
                         Adx.Data.Import.HTTPExchangePlaceImportTask httpTask = new Adx.Data.Import.HTTPExchangePlaceImportTask();
-                        Dictionary<string, string> htmlParam = new Dictionary<string, string>();
-                        htmlParam.Add("ProviderGUID", ep.ProviderGUID);
-                        htmlParam.Add("InternalCode", ep.InternalCode);
-                        f.AddTask(httpTask, htmlParam);
+                        Dictionary<string, string> httpParam = new Dictionary<string, string>();
+                        httpParam.Add("ProviderGUID", ep.ProviderGUID);
+                        httpParam.Add("InternalCode", ep.InternalCode);
+                        f.AddTask(httpTask, httpParam);
 
-                        Adx.Data.Import.HTTPExchangePlaceAnalyzeImportTask httpTask1 = new Adx.Data.Import.HTTPExchangePlaceAnalyzeImportTask();
-                        htmlParam = new Dictionary<string, string>();
-                        htmlParam.Add("ProviderGUID", ep.ProviderGUID);
-                        htmlParam.Add("InternalCode", ep.InternalCode);
-                        f.AddTask(httpTask1, htmlParam);
+                        Adx.Data.Import.HTTPExchangePlaceAnalyzeImportTask httpAnalyzeTask = new Adx.Data.Import.HTTPExchangePlaceAnalyzeImportTask();
+                        httpParam = new Dictionary<string, string>();
+                        httpParam.Add("ProviderGUID", ep.ProviderGUID);
+                        httpParam.Add("InternalCode", ep.InternalCode);
+                        f.AddTask(httpAnalyzeTask, httpParam);
                     }
 
                     f.ExecuteModal();
                 }
-                else if (_exchPlaceToImport.Count == 0)
+                else if (exchPlaceToImport.Count == 0)
                 {
                     MessageBox.Show(_appManager.GetText(Localization.Misc.WarningNoSynchronizedExchangePlacesFound),
                                     _appManager.GetText(Localization.Form.FormLicense), MessageBoxButtons.OK, MessageBoxIcon.Warning);

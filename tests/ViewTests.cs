@@ -64,7 +64,7 @@ namespace Tests
             Click(_form, "_toolStripBtnRegistration");
             Assert.True(Splitted.Visible);
             Assert.False(Field<Control>(_form, "_webBrowserControl").Visible);
-            TextBox email = Field<TextBox>(Splitted, "_textBox"), key = Field<TextBox>(Splitted, "_textBox2");
+            TextBox email = Field<TextBox>(Splitted, "_textBox"), key = Field<TextBox>(Splitted, "_textBoxSerialKey");
             Assert.True(email.Visible && key.Visible);
             email.Text = "user@example.org";
             Click(Splitted, "_btnSave");

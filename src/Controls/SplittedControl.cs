@@ -23,9 +23,9 @@ namespace App.Client.Controls
         Mode _mode = Mode.Markets;
         bool _loading;
         FlowLayoutPanel _bar;
-        Label _label, _label2, _labelStatus;
+        Label _label, _labelSerialKey, _labelStatus;
         ComboBox _comboBox;
-        TextBox _textBox, _textBox2;
+        TextBox _textBox, _textBoxSerialKey;
         Button _btnSearch, _btnEdit, _btnHelp, _btnSave;
         SplitContainer _split;
         ListView _productList, _quoteList;
@@ -49,8 +49,8 @@ namespace App.Client.Controls
             _comboBox = FormLayout.Add(_bar, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 250 });
             _comboBox.SelectedIndexChanged += _comboBox_SelectedIndexChanged;
             _textBox = FormLayout.Add(_bar, new TextBox { Width = 300 });
-            _label2 = FormLayout.Add(_bar, new Label());
-            _textBox2 = FormLayout.Add(_bar, new TextBox { Width = 200 });
+            _labelSerialKey = FormLayout.Add(_bar, new Label());
+            _textBoxSerialKey = FormLayout.Add(_bar, new TextBox { Width = 200 });
             _btnSearch = FormLayout.Add(_bar, new Button(), null, _btnSearch_Click);
             _btnEdit = FormLayout.Add(_bar, new Button(), null, _btnEdit_Click);
             _btnSave = FormLayout.Add(_bar, new Button(), null, _btnSave_Click);
@@ -85,7 +85,7 @@ namespace App.Client.Controls
             }
             Localization.Misc[] labels = { Localization.Misc.ExchangePlace, 0, 0, Localization.Misc.Expression, Localization.Misc.Analyze, Localization.Misc.Email };
             _label.Text = _appManager.GetText(labels[(int)_mode]);
-            _label2.Text = _appManager.GetText(Localization.Misc.SerialKey);
+            _labelSerialKey.Text = _appManager.GetText(Localization.Misc.SerialKey);
             _btnSearch.Text = _appManager.GetText(Localization.Misc.Search);
             _btnEdit.Text = _appManager.GetText(Localization.Misc.Edit);
             _btnSave.Text = _appManager.GetText(Localization.Misc.Save);
@@ -100,7 +100,7 @@ namespace App.Client.Controls
             _label.Visible = mode != Mode.Bookmarks && mode != Mode.History;
             _comboBox.Visible = mode == Mode.Markets || mode == Mode.AnalyzeSearch;
             _textBox.Visible = mode == Mode.TechnicalSearch || mode == Mode.Registration;
-            _label2.Visible = _textBox2.Visible = _btnSave.Visible = mode == Mode.Registration;
+            _labelSerialKey.Visible = _textBoxSerialKey.Visible = _btnSave.Visible = mode == Mode.Registration;
             _btnSearch.Visible = _btnHelp.Visible = search;
             _btnEdit.Visible = mode == Mode.AnalyzeSearch;
             _split.Visible = mode != Mode.Registration;
@@ -152,7 +152,7 @@ namespace App.Client.Controls
                     break;
                 case Mode.Registration:
                     _textBox.Text = _appManager.DataManager.GetEmail();
-                    _textBox2.Text = _appManager.DataManager.GetSerialKey();
+                    _textBoxSerialKey.Text = _appManager.DataManager.GetSerialKey();
                     break;
             }
         }
@@ -275,12 +275,12 @@ namespace App.Client.Controls
         /// </summary>
         void _btnSave_Click(object sender, EventArgs e)
         {
-            if (_textBox.Text.Trim().Length == 0 || _textBox2.Text.Trim().Length == 0)
+            if (_textBox.Text.Trim().Length == 0 || _textBoxSerialKey.Text.Trim().Length == 0)
             {
                 _labelStatus.Text = _appManager.GetText(Localization.Misc.FieldsRequired);
                 return;
             }
-            _appManager.DataManager.SetRegistration(_textBox.Text.Trim(), _textBox2.Text.Trim());
+            _appManager.DataManager.SetRegistration(_textBox.Text.Trim(), _textBoxSerialKey.Text.Trim());
             _labelStatus.Text = _appManager.GetText(Localization.Misc.Saved);
         }
     }
